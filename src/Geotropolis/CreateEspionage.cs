@@ -1,0 +1,8 @@
+namespace Geotropolis
+{
+    public class CreateEspionage
+    {
+        public string targetCastleId;
+        public Scout scout;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Geotropolis
+{
+    public class Donkey
+    {
+        public int quantity;
+    }
+}

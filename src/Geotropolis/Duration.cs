@@ -1,0 +1,7 @@
+namespace Geotropolis
+{
+    public class Duration
+    {
+        public string duration;
+    }
+}

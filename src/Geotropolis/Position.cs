@@ -1,0 +1,8 @@
+namespace Geotropolis
+{
+    public class Position
+    {
+        public double latitude;
+        public double longitude;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Geotropolis
+{
+    public class Score
+    {
+        public int points;
+        public int place;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Geotropolis
+{
+    public class Scout
+    {
+        public int quantity;
+    }
+}

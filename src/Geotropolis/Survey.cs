@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Geotropolis
+{
+    public class Survey
+    {
+        public List<Question> questions;
+    }
+}

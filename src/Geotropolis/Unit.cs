@@ -1,0 +1,8 @@
+namespace Geotropolis
+{
+    public class Unit
+    {
+        public string id;
+        public int quantity;
+    }
+}
