@@ -22,7 +22,6 @@ public class OnlineMaps : MonoBehaviour
 public class OnlineMapsMarker3D
 {
     public GameObject instance;
-    public Vector2 position;
     public string tag;
 }
 
@@ -36,7 +35,6 @@ public class OnlineMapsTileSetControl : MonoBehaviour
         OnlineMapsMarker3D marker = new OnlineMapsMarker3D();
         marker.instance = Instantiate(prefab, transform, false);
         marker.instance.transform.position = lngLat;
-        marker.position = lngLat;
         marker.tag = tag;
         markers.Add(marker);
         return marker;
