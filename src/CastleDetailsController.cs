@@ -58,7 +58,9 @@ public class CastleDetailsController : MonoBehaviour {
         this.castleInfo = castleInfo;
         playerNameText.text = castleInfo.ownerName;
         scorePointsText.text = castleInfo.score.points + " Points";
-        scorePlaceText.text = castleInfo.score.place + "th Place";
+        int place = castleInfo.score.place;
+        String suffix = place % 100 / 10 == 1 ? "th" : place % 10 == 1 ? "st" : place % 10 == 2 ? "nd" : place % 10 == 3 ? "rd" : "th";
+        scorePlaceText.text = place + suffix + " Place";
         castleImage.sprite = Resources.Load<Sprite>("Images/Castles/" + castleInfo.type.ToLower());
         this.open = true;
         this.close = false;

@@ -44,7 +44,7 @@ public class CastlesController : MonoBehaviour {
 
     void OnRequestFinished(HTTPRequest request, HTTPResponse response) {
         loadingIndicator.GetComponent<LoadingIndicator>().hide();
-        if (response.StatusCode == StatusCodes.BadRequest) {
+        if (response == null || response.StatusCode == StatusCodes.BadRequest) {
             warning.SetActive(true);
             return;
         }

@@ -25,7 +25,8 @@ public class EspionageController : MonoBehaviour {
         Units units = Model.getInstance().getUnits();
         if (units != null) {
             List<Unit> deployedUnits = units.deployed;
-            this.scoutSlider.maxValue = deployedUnits.Find(u => u.id.Equals("Scout")).quantity;
+            Unit scoutUnit = deployedUnits.Find(u => u.id.Equals("Scout"));
+            this.scoutSlider.maxValue = scoutUnit != null ? scoutUnit.quantity : 0;
             this.scoutSlider.minValue = 0;
             this.scoutSlider.value = 0;
         }
@@ -46,10 +47,10 @@ public class EspionageController : MonoBehaviour {
     }
 
     private void OnRequestFinished(HTTPRequest request, HTTPResponse response) {
-        if (response.StatusCode == StatusCodes.Ok) {
+        if (response != null && response.StatusCode == StatusCodes.Ok) {
             Duration duration = Decode(response.Data);
             TimeSpan timespan = System.Xml.XmlConvert.ToTimeSpan(duration.duration);
-            durationText.text = timespan.Hours + "h " + timespan.Minutes + "m " + timespan.Seconds + "s";
+            durationText.text = (int)timespan.TotalHours + "h " + timespan.Minutes + "m " + timespan.Seconds + "s";
         }
     }
 
@@ -80,7 +81,7 @@ public class EspionageController : MonoBehaviour {
     private void OnRequestFinishedAttack(HTTPRequest request, HTTPResponse response) {
         espionageButton.GetComponent<LoadingIndicator>().hide();
         espionageButton.GetComponent<Button>().interactable = true;
-        if (response.StatusCode == StatusCodes.Created) {
+        if (response != null && response.StatusCode == StatusCodes.Created) {
             GameObject.Find("ScriptHolder").GetComponent<NavigationController>().openMissions();
             loadUnits();
         }
@@ -97,7 +98,7 @@ public class EspionageController : MonoBehaviour {
     }
 
     private void OnRequestFinishedUnits(HTTPRequest request, HTTPResponse response) {
-        if (response.StatusCode == StatusCodes.Ok) {
+        if (response != null && response.StatusCode == StatusCodes.Ok) {
             Units units = DecodeUnits(response.Data);
             Model.getInstance().setUnits(units);
         }

@@ -30,7 +30,10 @@ public class HighscoreController : MonoBehaviour {
     }
 
     public void search() {
-        load(int.Parse(placeInputField.text));
+        int place;
+        if (int.TryParse(placeInputField.text, out place)) {
+            load(place);
+        }
     }
 
     public void load(int place) {
@@ -54,7 +57,7 @@ public class HighscoreController : MonoBehaviour {
     }
 
     private void OnRequestFinished(HTTPRequest request, HTTPResponse response) {
-        if (response.StatusCode == StatusCodes.Ok) {
+        if (response != null && response.StatusCode == StatusCodes.Ok) {
             List<CastleInfo> castleList = Decode(response.Data);
             foreach (Transform child in content.transform) {
                 Destroy(child.gameObject);

@@ -27,7 +27,7 @@ public class Login : MonoBehaviour {
 
     private void loadPlayer() {
         String url = ApiConnection.getInstance().getUrl() + "/player";
-        HTTPRequest request = new HTTPRequest(new Uri(url), HTTPMethods.Head, OnRequestFinished);
+        HTTPRequest request = new HTTPRequest(new Uri(url), HTTPMethods.Get, OnRequestFinished);
         request.SetHeader("X-Version", Application.version);
         request.SetHeader("Accept", "application/json; charset=UTF-8");
         request.SetHeader("X-Client-Authorization", "Basic <CLIENT_AUTHORIZATION>");
@@ -36,6 +36,13 @@ public class Login : MonoBehaviour {
     }
 
     public void OnRequestFinished(HTTPRequest request, HTTPResponse response) {
+        if (response == null) {
+            Error error = new Error();
+            error.title = "Login failed";
+            error.message = "No connection to the server. Please try again later.";
+            GameObject.Find("ScriptHolder").GetComponent<ErrorHandler>().showDialog(error);
+            return;
+        }
         if (response.StatusCode == StatusCodes.Ok) {
             PlayerPrefs.SetString("usernameAndPassword", getEncodedUserCredentials());
             PlayerPrefs.Save();

@@ -37,7 +37,7 @@ public class NavigationController : MonoBehaviour {
     }
 
     private void OnRequestFinishedUnits(HTTPRequest request, HTTPResponse response) {
-        if (response.StatusCode == StatusCodes.Ok) {
+        if (response != null && response.StatusCode == StatusCodes.Ok) {
             string decoded = GZipStream.UncompressString(response.Data);
             Model.getInstance().setUnits(JsonMapper.ToObject<Units>(new JsonReader(decoded)));
             open(castleOverview);

@@ -43,7 +43,7 @@ public class RecruitUnitController : MonoBehaviour {
         stoneCost.text = unitConfig.cost.stone + "";
         goldCost.text = unitConfig.cost.gold + "";
         basicDuration = calcDuration(barracks, unitConfig);
-        duration.text = basicDuration.Hours + "h " + basicDuration.Minutes + "m";
+        duration.text = (int)basicDuration.TotalHours + "h " + basicDuration.Minutes + "m";
 
         unitImage.sprite = Resources.Load<Sprite>("Images/Units/" + unitConfig.id.ToLower());
 
@@ -79,7 +79,7 @@ public class RecruitUnitController : MonoBehaviour {
         stoneCost.text = (unitConfig.cost.stone * (int) sliderValue) + "";
         goldCost.text = (unitConfig.cost.gold * (int) sliderValue) + "";
         TimeSpan time = TimeSpan.FromTicks(basicDuration.Ticks * (int)sliderValue);
-        duration.text = time.Hours + "h " + time.Minutes + "m";
+        duration.text = (int)time.TotalHours + "h " + time.Minutes + "m";
     }
 
     public void close()
@@ -119,10 +119,19 @@ public class RecruitUnitController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only status 200 and status 400 are acted on.
+    /// Only status 200, status 400 and no response at all are acted on.
     /// </summary>
     private void OnTrainingFinished(HTTPRequest request, HTTPResponse response)
     {
+        if (response == null)
+        {
+            Error error = new Error();
+            error.title = "Training failed";
+            error.message = "No connection to the server. Please try again later.";
+            GameObject.Find("ScriptHolder").GetComponent<ErrorHandler>().showDialog(error);
+            return;
+        }
+
         if (response.StatusCode == 200)
         {
             List<Training> trainings = Decode(response.Data);

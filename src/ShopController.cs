@@ -47,7 +47,7 @@ public class ShopController : MonoBehaviour {
 
     void OnRequestFinishedShopFeature(HTTPRequest request, HTTPResponse response)
     {
-        if(response.StatusCode == 200)
+        if(response != null && response.StatusCode == 200)
         {
             foreach(Transform child in woodTabContent.transform)
             {
@@ -70,7 +70,7 @@ public class ShopController : MonoBehaviour {
             UM_InAppPurchaseManager.Client.Connect();
         }
 
-        if(response.StatusCode == 204)
+        if(response != null && response.StatusCode == 204)
         {
             loadingScreen.SetActive(false);
             loadingScreen.GetComponent<LoadingIndicator>().hide();
@@ -253,7 +253,7 @@ public class ShopController : MonoBehaviour {
         loadingScreen.SetActive(false);
         loadingScreen.GetComponent<LoadingIndicator>().hide();
 
-        if(response.StatusCode == 200)
+        if(response != null && response.StatusCode == 200)
         {
             Geotropolis.Castle castle = Decode(response.Data);
             Model.getInstance().setCastle(castle);
@@ -269,7 +269,7 @@ public class ShopController : MonoBehaviour {
 
             deleteOrder();
         }
-        if(response.StatusCode == 500)
+        if(response != null && response.StatusCode == 500)
         {
             Geotropolis.Error error = new Geotropolis.Error();
             error.title = "Error";

@@ -75,7 +75,7 @@ public class SurveyController : MonoBehaviour {
 
     void OnRequestFinished(HTTPRequest request, HTTPResponse response)
     {
-        if(response.StatusCode == 201){
+        if(response != null && response.StatusCode == 201){
             GameObject.Find("ScriptHolder").GetComponent<NavigationController>().openCastleOverview();
         }
     }

@@ -49,7 +49,7 @@ public class TradeController : MonoBehaviour {
             List<Unit> deployed = units.deployed;
             Unit donkeyUnit = deployed.Find(u => u.id.Equals("Donkey"));
         
-            donkey.maxValue = donkeyUnit.quantity;
+            donkey.maxValue = donkeyUnit != null ? donkeyUnit.quantity : 0;
             donkey.minValue = 0;
             donkey.value = 0;
 
@@ -104,7 +104,7 @@ public class TradeController : MonoBehaviour {
 
     public void OnSliderUpdateWood(float value)
     {
-        if(aggregate(wood,stone,gold) > donkeyConfig.capacity * (int)donkey.value)
+        if(aggregate(wood,stone,gold) > (donkeyConfig != null ? donkeyConfig.capacity : 0) * (int)donkey.value)
         {
             selectedCapacityText.color = Color.red;
         }
@@ -120,7 +120,7 @@ public class TradeController : MonoBehaviour {
 
     public void OnSliderUpdateStone(float value)
     {
-        if(aggregate(wood,stone,gold) > donkeyConfig.capacity * (int)donkey.value)
+        if(aggregate(wood,stone,gold) > (donkeyConfig != null ? donkeyConfig.capacity : 0) * (int)donkey.value)
         {
             selectedCapacityText.color = Color.red;
         }
@@ -136,7 +136,7 @@ public class TradeController : MonoBehaviour {
 
      public void OnSliderUpdateGold(float value)
     {
-        if(aggregate(wood,stone,gold) > donkeyConfig.capacity * (int)donkey.value)
+        if(aggregate(wood,stone,gold) > (donkeyConfig != null ? donkeyConfig.capacity : 0) * (int)donkey.value)
         {
             selectedCapacityText.color = Color.red;
         }
@@ -166,12 +166,12 @@ public class TradeController : MonoBehaviour {
     void OnRequestFinished(HTTPRequest request, HTTPResponse response)
     {
 
-        if(response.StatusCode == 200)
+        if(response != null && response.StatusCode == 200)
         {
             Duration duration = Decode(response.Data);
             TimeSpan ts = XmlConvert.ToTimeSpan(duration.duration);
             
-            durationText.text = "" + ts.Hours +"h " + ts.Minutes+"m " + ts.Seconds+"s";    
+            durationText.text = "" + (int)ts.TotalHours +"h " + ts.Minutes+"m " + ts.Seconds+"s";    
         }
     }
 
@@ -215,7 +215,7 @@ public class TradeController : MonoBehaviour {
         tradeButton.GetComponent<LoadingIndicator>().hide();
         tradeButton.GetComponent<Button>().interactable = true;
 
-        if(response.StatusCode == 201)
+        if(response != null && response.StatusCode == 201)
         {
             GameObject.Find("ScriptHolder").GetComponent<NavigationController>().openMissions();
             loadUnits();
@@ -247,7 +247,7 @@ public class TradeController : MonoBehaviour {
 
     void OnRequestFinishedUnits(HTTPRequest request, HTTPResponse response)
     {
-        if(response.StatusCode == 200)
+        if(response != null && response.StatusCode == 200)
         {
           Units units = DecodeUnits(response.Data);
           Model.getInstance().setUnits(units);  

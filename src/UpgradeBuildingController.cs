@@ -106,7 +106,7 @@ public class UpgradeBuildingController : MonoBehaviour {
         double duration = timespan.TotalMilliseconds;
         double reduction = (duration / 100d) * double.Parse(castleTower.bonus);
         var calculatedTimespan = TimeSpan.FromMilliseconds(duration - reduction);
-        return calculatedTimespan.Hours + "h " + calculatedTimespan.Minutes + "m";
+        return (int)calculatedTimespan.TotalHours + "h " + calculatedTimespan.Minutes + "m";
     }
 
     public void upgradeBuilding() {
@@ -124,7 +124,7 @@ public class UpgradeBuildingController : MonoBehaviour {
     private void OnUpgradeBuilding(HTTPRequest request, HTTPResponse response) {
         upgradeButton.GetComponent<LoadingIndicator>().hide();
         upgradeButton.GetComponent<Button>().interactable = true;
-        if (response.StatusCode == StatusCodes.Ok) {
+        if (response != null && response.StatusCode == StatusCodes.Ok) {
             Building newBuildingData = Decode(response.Data);
             Model.getInstance().getBuildings().RemoveAll(b => b.id.Equals(newBuildingData.id));
             Model.getInstance().getBuildings().Add(newBuildingData);

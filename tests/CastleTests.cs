@@ -44,6 +44,9 @@ public class CastleTests : GameTest
         Assert.False(shown("Canvas/CastleOverview/UpgradeBuilding"));
         Assert.Equal(3, Model.getInstance().getBuildings().Find(b => b.id == "Wall").level);
         Assert.Equal("1300", text("WarehouseHeader/woodText"));
+        Model.getInstance().getBuildings().Find(b => b.id == "Quarry").duration = "P2D";
+        run("call Canvas/CastleOverview/UpgradeBuilding UpgradeBuildingController.open Quarry");
+        Assert.Equal("43h 12m", text(upgrade + "duration"));
     }
 
     [Fact]
@@ -77,10 +80,15 @@ public class CastleTests : GameTest
         Assert.Equal(3, Model.getInstance().getUnits().trainings.Single().unit.quantity);
         Assert.Equal("3", text("Canvas/CastleOverview/Trainings/content/0/quantityText"));
         Assert.Equal("1200", text("WarehouseHeader/woodText"));
+        Model.getInstance().getUnits().configs.Find(c => c.id == "Swordsman").trainingDuration = "PT40H";
+        run("call Canvas/CastleOverview/RecruitUnit RecruitUnitController.open Swordsman");
+        Assert.Equal("32h 0m", text(recruit + "duration"));
+        run("set " + recruit + "quantitySlider 3");
+        Assert.Equal("96h 0m", text(recruit + "duration"));
     }
 
     [Fact]
-    public void TrainingTheWarehouseCantPayShowsTheServersError()
+    public void FailedTrainingShowsWhyAndKeepsTheDialog()
     {
         login("alice", "wonderland");
         run("call Canvas/CastleOverview/RecruitUnit RecruitUnitController.open Archer");
@@ -89,6 +97,10 @@ public class CastleTests : GameTest
         assertDialog("Not enough resources", "The warehouse can't pay for 1 Archer.");
         Assert.True(shown("Canvas/CastleOverview/RecruitUnit"));
         Assert.Empty(Model.getInstance().getUnits().trainings);
+        server.stop();
+        run("call Canvas/CastleOverview/RecruitUnit RecruitUnitController.train");
+        assertDialog("Training failed", "No connection to the server. Please try again later.");
+        Assert.True(shown("Canvas/CastleOverview/RecruitUnit"));
     }
 
     [Fact]

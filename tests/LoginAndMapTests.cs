@@ -27,10 +27,13 @@ public class LoginAndMapTests : GameTest
     }
 
     [Fact]
-    public void WrongPasswordShowsLoginFailed()
+    public void RefusedLoginShowsWhyAndStaysOnTheLogin()
     {
         login("alice", "wrong");
         assertDialog("Login failed", "Username or password incorrect.");
+        server.data.version = "2.0";
+        login("alice", "wonderland");
+        assertDialog("Update required", "Please update the game to version 2.0.");
         Assert.True(shown("Canvas/Login"));
         Assert.Equal("", PlayerPrefs.GetString("usernameAndPassword"));
     }
@@ -46,6 +49,9 @@ public class LoginAndMapTests : GameTest
         Assert.Equal(new[] { "alice" }, markers.Where(m => m.ownerShip.activeSelf).Select(m => m.castle.ownerName));
         Assert.False(shown("Canvas/Map/warning"));
         Assert.False(shown("Canvas/Map/loadingIndicator/loadingImage"));
+        server.stop();
+        run("click Canvas/Map");
+        Assert.True(shown("Canvas/Map/warning"));
     }
 
     [Fact]

@@ -54,6 +54,20 @@ public class MissionTests : GameTest
     }
 
     [Fact]
+    public void MissionsWithoutDonkeysOrScoutsOfferNone()
+    {
+        aliceCastle.deployed.RemoveAll(u => u.id == "Donkey" || u.id == "Scout");
+        login("alice", "wonderland");
+        showDetailsOfPlace(5);
+        run("click CastleDetails/tradeButton");
+        Assert.Equal(0, find("Canvas/Trade/donkey").GetComponent<Slider>().maxValue);
+        Assert.Equal(1500, find("Canvas/Trade/wood").GetComponent<Slider>().maxValue);
+        run("click CastleDetails/espionageButton");
+        Assert.Equal(0, find("Canvas/Espionage/scoutSlider").GetComponent<Slider>().maxValue);
+        Assert.Equal("0h 16m 25s", text("Canvas/Espionage/durationText"));
+    }
+
+    [Fact]
     public void RefusedMissionGivesTheButtonBackWithoutLeaving()
     {
         login("alice", "wonderland");

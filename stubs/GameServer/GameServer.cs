@@ -40,6 +40,7 @@ public class GameServer
         public List<UnitConfig> configs;
         public bool shopEnabled;
         public int newMessages;
+        public string version;
     }
 
     public readonly Data data;
@@ -107,14 +108,19 @@ public class GameServer
         Player player = authorize(request.Headers["Authorization"]);
         if (player == null)
         {
-            send(response, 401, request.HttpMethod == "HEAD" ? null : error("Unauthorized", "Username or password incorrect.", 401));
+            send(response, 401, error("Unauthorized", "Username or password incorrect.", 401));
             return;
         }
         CastleData castle = findCastle(player.castle);
         string[] path = request.Url.AbsolutePath.Trim('/').Split('/');
         switch (request.HttpMethod + " " + request.Url.AbsolutePath)
         {
-            case "HEAD /player":
+            case "GET /player":
+                if (request.Headers["X-Version"] != data.version)
+                {
+                    send(response, 400, error("Update required", "Please update the game to version " + data.version + ".", 400));
+                    return;
+                }
                 response.Headers["X-CNT-NEW-MESSAGES"] = data.newMessages + "";
                 response.Headers["X-SURVEY-AVAILABLE"] = player.survey ? "true" : "false";
                 send(response, 200, null);
