@@ -32,8 +32,8 @@ public class CastlesController : MonoBehaviour {
         OnlineMaps map = GetComponent<OnlineMaps>();
         double longitude = 0d;
         double latitude = 0d;
-        map.GetPosition(out latitude, out longitude);
-        String url = ApiConnection.getInstance().getUrl() + "/locations/castles?lat=" + longitude + "&long=" + latitude + "&zoom=" + map.zoom;
+        map.GetPosition(out longitude, out latitude);
+        String url = ApiConnection.getInstance().getUrl() + "/locations/castles?lat=" + latitude + "&long=" + longitude + "&zoom=" + map.zoom;
         HTTPRequest request = new HTTPRequest(new Uri(url), BestHTTP.HTTPMethods.Get, OnRequestFinished);
         request.SetHeader("Accept", "application/json; charset=UTF-8");
         request.SetHeader("X-Version", Application.version);
