@@ -132,7 +132,7 @@ public class RecruitUnitController : MonoBehaviour {
             return;
         }
 
-        if (response.StatusCode == 200)
+        if (response.StatusCode == StatusCodes.Ok)
         {
             List<Training> trainings = Decode(response.Data);
 
@@ -156,7 +156,7 @@ public class RecruitUnitController : MonoBehaviour {
             this.close();
         }
 
-        if (response.StatusCode == 400)
+        if (response.StatusCode == StatusCodes.BadRequest)
         {
             Error e = DecodeError(response.Data);
             GameObject.Find("ScriptHolder").GetComponent<ErrorHandler>().showDialog(e);

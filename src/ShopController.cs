@@ -47,7 +47,7 @@ public class ShopController : MonoBehaviour {
 
     void OnRequestFinishedShopFeature(HTTPRequest request, HTTPResponse response)
     {
-        if(response != null && response.StatusCode == 200)
+        if(response != null && response.StatusCode == StatusCodes.Ok)
         {
             foreach(Transform child in woodTabContent.transform)
             {
@@ -253,7 +253,7 @@ public class ShopController : MonoBehaviour {
         loadingScreen.SetActive(false);
         loadingScreen.GetComponent<LoadingIndicator>().hide();
 
-        if(response != null && response.StatusCode == 200)
+        if(response != null && response.StatusCode == StatusCodes.Ok)
         {
             Geotropolis.Castle castle = Decode(response.Data);
             Model.getInstance().setCastle(castle);

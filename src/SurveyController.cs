@@ -75,7 +75,7 @@ public class SurveyController : MonoBehaviour {
 
     void OnRequestFinished(HTTPRequest request, HTTPResponse response)
     {
-        if(response != null && response.StatusCode == 201){
+        if(response != null && response.StatusCode == StatusCodes.Created){
             GameObject.Find("ScriptHolder").GetComponent<NavigationController>().openCastleOverview();
         }
     }

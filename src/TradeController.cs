@@ -166,7 +166,7 @@ public class TradeController : MonoBehaviour {
     void OnRequestFinished(HTTPRequest request, HTTPResponse response)
     {
 
-        if(response != null && response.StatusCode == 200)
+        if(response != null && response.StatusCode == StatusCodes.Ok)
         {
             Duration duration = Decode(response.Data);
             TimeSpan ts = XmlConvert.ToTimeSpan(duration.duration);
@@ -215,7 +215,7 @@ public class TradeController : MonoBehaviour {
         tradeButton.GetComponent<LoadingIndicator>().hide();
         tradeButton.GetComponent<Button>().interactable = true;
 
-        if(response != null && response.StatusCode == 201)
+        if(response != null && response.StatusCode == StatusCodes.Created)
         {
             GameObject.Find("ScriptHolder").GetComponent<NavigationController>().openMissions();
             loadUnits();
@@ -247,7 +247,7 @@ public class TradeController : MonoBehaviour {
 
     void OnRequestFinishedUnits(HTTPRequest request, HTTPResponse response)
     {
-        if(response != null && response.StatusCode == 200)
+        if(response != null && response.StatusCode == StatusCodes.Ok)
         {
           Units units = DecodeUnits(response.Data);
           Model.getInstance().setUnits(units);  

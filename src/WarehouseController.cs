@@ -31,7 +31,7 @@ public class WarehouseController : MonoBehaviour {
     /// </summary>
     private void OnRequestFinished(HTTPRequest request, HTTPResponse response)
     {
-        if (response != null && response.StatusCode == 200)
+        if (response != null && response.StatusCode == StatusCodes.Ok)
         {
             Castle castle = Decode(response.Data);
             Model.getInstance().setCastle(castle);
