@@ -64,7 +64,7 @@ public class EspionageController : MonoBehaviour {
         espionageButton.GetComponent<LoadingIndicator>().show();
         espionageButton.GetComponent<Button>().interactable = false;
         String url = ApiConnection.getInstance().getUrl() + "/missions/scouts";
-        HTTPRequest request = new HTTPRequest(new Uri(url), HTTPMethods.Post, OnRequestFinishedAttack);
+        HTTPRequest request = new HTTPRequest(new Uri(url), HTTPMethods.Post, OnRequestFinishedEspionage);
         request.SetHeader("Content-Type", "application/json; charset=UTF-8");
         request.SetHeader("X-Version", Application.version);
         request.SetHeader("X-Client-Authorization", "Basic <CLIENT_AUTHORIZATION>");
@@ -78,7 +78,7 @@ public class EspionageController : MonoBehaviour {
         request.Send();
     }
 
-    private void OnRequestFinishedAttack(HTTPRequest request, HTTPResponse response) {
+    private void OnRequestFinishedEspionage(HTTPRequest request, HTTPResponse response) {
         espionageButton.GetComponent<LoadingIndicator>().hide();
         espionageButton.GetComponent<Button>().interactable = true;
         if (response != null && response.StatusCode == StatusCodes.Created) {

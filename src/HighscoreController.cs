@@ -62,9 +62,9 @@ public class HighscoreController : MonoBehaviour {
             foreach (Transform child in content.transform) {
                 Destroy(child.gameObject);
             }
-            RectTransform rectTransform2 = content.GetComponent<RectTransform>();
-            rectTransform2.offsetMax = new Vector2(rectTransform2.offsetMax.x, 0);
-            rectTransform2.offsetMin = new Vector2(rectTransform2.offsetMin.x, (castleList.Count * -60)-60);
+            RectTransform contentRect = content.GetComponent<RectTransform>();
+            contentRect.offsetMax = new Vector2(contentRect.offsetMax.x, 0);
+            contentRect.offsetMin = new Vector2(contentRect.offsetMin.x, (castleList.Count * -60)-60);
             castleList = castleList.OrderBy(o => o.score.place).ToList();
             float padding = 0;
             foreach (CastleInfo castleInfo in castleList) {

@@ -281,8 +281,8 @@ public class ShopController : MonoBehaviour {
 
     Geotropolis.Castle Decode(byte[] stream)
     {
-        string db = GZipStream.UncompressString(stream);
-        LitJson.JsonReader jsonReader = new LitJson.JsonReader(db);
+        string decoded = GZipStream.UncompressString(stream);
+        LitJson.JsonReader jsonReader = new LitJson.JsonReader(decoded);
         Geotropolis.Castle castle = LitJson.JsonMapper.ToObject<Geotropolis.Castle>(jsonReader);
 
         return castle;

@@ -224,8 +224,8 @@ public class TradeController : MonoBehaviour {
 
     Duration Decode(byte[] stream)
     {
-        string db = GZipStream.UncompressString(stream);
-        LitJson.JsonReader jsonReader = new LitJson.JsonReader(db);
+        string decoded = GZipStream.UncompressString(stream);
+        LitJson.JsonReader jsonReader = new LitJson.JsonReader(decoded);
         Duration duration = LitJson.JsonMapper.ToObject<Duration>(jsonReader);
 
         return duration;
@@ -256,8 +256,8 @@ public class TradeController : MonoBehaviour {
 
     Units DecodeUnits(byte[] stream)
     {
-        string db = GZipStream.UncompressString(stream);
-        LitJson.JsonReader jsonReader = new LitJson.JsonReader(db);
+        string decoded = GZipStream.UncompressString(stream);
+        LitJson.JsonReader jsonReader = new LitJson.JsonReader(decoded);
         Units units = LitJson.JsonMapper.ToObject<Units>(jsonReader);
 
         return units;
