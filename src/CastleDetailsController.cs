@@ -100,7 +100,7 @@ public class CastleDetailsController : MonoBehaviour {
         String encodedUserCredentials = PlayerPrefs.GetString("usernameAndPassword");
         byte[] decodedUserCredentials = Convert.FromBase64String(encodedUserCredentials);
         String credentials = Encoding.UTF8.GetString(decodedUserCredentials);
-        String loginUsername = credentials.Split(Convert.ToChar(":"))[0];
+        String loginUsername = credentials.Split(':')[0];
         return name.Equals(loginUsername);
     }
 

@@ -37,7 +37,7 @@ public class CurrentTrainingsController : MonoBehaviour {
 				float nextX = 65;// 65 = 1/2 training container   
 				trainings.ForEach(t =>
 				{
-					GameObject trainingContainer = Instantiate(trainingBoxPrefab, new Vector3(nextX,0,0), Quaternion.identity) as GameObject;
+					GameObject trainingContainer = Instantiate(trainingBoxPrefab, new Vector3(nextX,0,0), Quaternion.identity);
 					trainingContainer.GetComponent<TrainingBoxController>().finishedAt = System.DateTime.Parse(t.finishedAt);
 					trainingContainer.GetComponent<TrainingBoxController>().unitImage.sprite = Resources.Load<Sprite>("Images/Units/"  + t.unit.id.ToLower());
 					trainingContainer.GetComponent<TrainingBoxController>().quantityText.text = t.unit.quantity + string.Empty;

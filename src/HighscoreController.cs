@@ -68,7 +68,7 @@ public class HighscoreController : MonoBehaviour {
             castleList = castleList.OrderBy(o => o.score.place).ToList();
             float padding = 0;
             foreach (CastleInfo castleInfo in castleList) {
-                GameObject scoreBoxObject = Instantiate(scoreBoxPrefab, new Vector3(0, padding, 0), Quaternion.identity) as GameObject;
+                GameObject scoreBoxObject = Instantiate(scoreBoxPrefab, new Vector3(0, padding, 0), Quaternion.identity);
                 scoreBoxObject.GetComponent<ScoreBoxController>().placeText.text = castleInfo.score.place + "";
                 scoreBoxObject.GetComponent<ScoreBoxController>().castleInfo = castleInfo;
                 scoreBoxObject.GetComponent<ScoreBoxController>().playerNameText.text = castleInfo.ownerName;

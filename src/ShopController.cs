@@ -96,10 +96,9 @@ public class ShopController : MonoBehaviour {
 
             foreach(UM_InAppProduct p in UM_InAppPurchaseManager.InAppProducts)
             {
-                string id = p.id;
-                if(id.Contains("wood"))
+                if(p.id.Contains("wood"))
                 {
-                    GameObject woodContainer = Instantiate(shopItemContainerPrefab, woodTabContent.transform, false) as GameObject;
+                    GameObject woodContainer = Instantiate(shopItemContainerPrefab, woodTabContent.transform, false);
                     woodContainer.GetComponent<ShopItemController>().image.sprite = Resources.Load<Sprite>("Images/Shop/" + p.id);
                     woodContainer.GetComponent<ShopItemController>().amount.text = p.AndroidTemplate.Title.Split(' ')[0];
                     woodContainer.GetComponent<ShopItemController>().type.text = "Wood";
@@ -109,9 +108,9 @@ public class ShopController : MonoBehaviour {
                     woodContainer.GetComponent<ShopItemController>().shoppingCartController = gameObject;
                     woodContainer.GetComponent<ShopItemController>().init();
                 }
-                if(id.Contains("stone"))
+                if(p.id.Contains("stone"))
                 {
-                    GameObject stoneContainer = Instantiate(shopItemContainerPrefab, stoneTabContent.transform, false) as GameObject;
+                    GameObject stoneContainer = Instantiate(shopItemContainerPrefab, stoneTabContent.transform, false);
                     stoneContainer.GetComponent<ShopItemController>().image.sprite = Resources.Load<Sprite>("Images/Shop/" + p.id);
                     stoneContainer.GetComponent<ShopItemController>().amount.text = p.AndroidTemplate.Title.Split(' ')[0];
                     stoneContainer.GetComponent<ShopItemController>().type.text = "Stone";
@@ -121,9 +120,9 @@ public class ShopController : MonoBehaviour {
                     stoneContainer.GetComponent<ShopItemController>().shoppingCartController = gameObject;
                     stoneContainer.GetComponent<ShopItemController>().init();
                 }
-                if(id.Contains("gold"))
+                if(p.id.Contains("gold"))
                 {
-                    GameObject goldContainer = Instantiate(shopItemContainerPrefab, goldTabContent.transform, false) as GameObject;
+                    GameObject goldContainer = Instantiate(shopItemContainerPrefab, goldTabContent.transform, false);
                     goldContainer.GetComponent<ShopItemController>().image.sprite = Resources.Load<Sprite>("Images/Shop/" + p.id);
                     goldContainer.GetComponent<ShopItemController>().amount.text = p.AndroidTemplate.Title.Split(' ')[0];
                     goldContainer.GetComponent<ShopItemController>().type.text = "Gold";
@@ -133,9 +132,9 @@ public class ShopController : MonoBehaviour {
                     goldContainer.GetComponent<ShopItemController>().shoppingCartController = gameObject;
                     goldContainer.GetComponent<ShopItemController>().init();
                 }
-                if(id.Contains("bundle"))
+                if(p.id.Contains("bundle"))
                 {
-                    GameObject bundleContainer = Instantiate(shopItemContainerPrefab, bundleTabContent.transform, false) as GameObject;
+                    GameObject bundleContainer = Instantiate(shopItemContainerPrefab, bundleTabContent.transform, false);
                     bundleContainer.GetComponent<ShopItemController>().image.sprite = Resources.Load<Sprite>("Images/Shop/" + p.id);
                     bundleContainer.GetComponent<ShopItemController>().amount.text = p.AndroidTemplate.Title.Split(' ')[0];
                     bundleContainer.GetComponent<ShopItemController>().type.text = "of each";

@@ -22,8 +22,7 @@ public class UnitConfigController : MonoBehaviour {
 
         if (units != null)
         {
-            var list = units.configs;
-            var unitConfig = list.Find(c => c.id.Equals(unitId));
+            var unitConfig = units.configs.Find(c => c.id.Equals(unitId));
             atkText.text = unitConfig.atk + "";
             defText.text = unitConfig.def + "";
             carryCapacityText.text = unitConfig.capacity + "";
